@@ -99,9 +99,9 @@ namespace Gateway
 
         #region Bridge SOAP Midas.AppServer
         /// <summary>
-        /// Only a CommunicationException or TimeoutException gets one reconnect, login and retry. A
-        /// second failure inside the catch block escapes to COM as the raw .NET exception, not a
-        /// COMException.
+        /// Only a CommunicationException gets one reconnect, login and retry; a TimeoutException gets
+        /// the reconnect alone. A second failure inside the catch block escapes to COM as the raw
+        /// .NET exception, not a COMException.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -131,15 +131,12 @@ namespace Gateway
                 }
                 return returnVal;
             }
-            catch (TimeoutException)
+            catch (TimeoutException tException)
             {
+                // The server may have applied the delta before the reply timed out, so it is not
+                // sent again: the connection is rebuilt and the inactivity message is reported.
                 InicializaServer();
-                returnVal = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (returnVal == null)
-                {
-                    return System.DBNull.Value;
-                }
-                return returnVal;
+                throw new System.Runtime.InteropServices.COMException(tException.GetType().FullName + Message);
             }
             catch (Exception ex)
             {

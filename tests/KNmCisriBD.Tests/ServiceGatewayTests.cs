@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
@@ -22,7 +23,26 @@ namespace KNmCisriBD.Tests
         private ServiceHost host;
         private readonly ServiceGateway gateway = new ServiceGateway();
         private readonly TextWriter console = Console.Out;
-        private readonly StringWriter serverOutput = new StringWriter();
+        private readonly ServerOutput serverOutput = new ServerOutput();
+
+        /// <summary>
+        /// The stand-in's printed lines; Dropping, when set, runs once at the next AS_ApplyUpdates line.
+        /// </summary>
+        private sealed class ServerOutput : StringWriter
+        {
+            public Action Dropping;
+
+            public override void WriteLine(string value)
+            {
+                base.WriteLine(value);
+                Action dropping = Dropping;
+                if (dropping != null && value.StartsWith("AS_ApplyUpdates"))
+                {
+                    Dropping = null;
+                    dropping();
+                }
+            }
+        }
 
         public ServiceGatewayTests()
         {
@@ -82,6 +102,13 @@ namespace KNmCisriBD.Tests
             Assert.Equal(packet, (byte[])records);
             Assert.Equal(1, recsOut);
             Assert.Equal("", parameters);
+
+            // The session drops while the server applies the delta: the reply times out and
+            // the delta must not be applied a second time.
+            serverOutput.Dropping = () => OperationContext.Current.Channel.Abort();
+            COMException ex = Assert.Throws<COMException>(() => gateway.AS_ApplyUpdates("Records", packet, -1, out errorCount, ref ownerData));
+            Assert.Contains(Inactivity, ex.Message);
+            Assert.Equal(2, serverOutput.ToString().Split('\n').Count(line => line.StartsWith("AS_ApplyUpdates")));
         }
 
         [Fact]
