@@ -88,12 +88,16 @@ namespace Gateway
         #region Metodos Publicos
         /// <summary>
         /// The two values are stored so a reconnect can rebuild the channel without the client
-        /// calling this again. Each call replaces the channel and does not close the one before it.
+        /// calling this again. Each call aborts the channel before it and replaces it.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = new ValreviaDiscovery.ServiceWrapper<Gateway.ServiceReference.IGatewayService>(valueA, valueB).Channel;
         }
 
@@ -743,8 +747,8 @@ namespace Gateway
         #region Metodos
         /// <summary>
         /// Aborts a faulted channel because Close on a faulted channel throws; any other state is
-        /// closed normally. Only the current channel is released, not the ones replaced by
-        /// Set_Appserver.
+        /// closed normally. Only the current channel is released here; Set_Appserver aborts the ones
+        /// it replaces.
         /// </summary>
         public void Dispose()
         {
