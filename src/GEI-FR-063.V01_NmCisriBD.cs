@@ -216,7 +216,6 @@ namespace Gateway
         public object AS_DataRequest(string ProviderName, object Data)
         {
             object[] datas;
-            object valuer;
             // Any value other than DBNull is cast directly, so a non-array value throws
             // InvalidCastException. That happens before the try block, so it reaches COM
             // unwrapped.
@@ -231,9 +230,7 @@ namespace Gateway
             }
             try
             {
-                valuer = com.AS_DataRequest(ProviderName, datas);
-
-                return valuer;
+                return com.AS_DataRequest(ProviderName, datas);
             }
             catch (FaultException faultEx)
             {
@@ -242,8 +239,7 @@ namespace Gateway
             catch (CommunicationException)
             {
                 InicializaServer();
-                valuer = com.AS_DataRequest(ProviderName, datas);
-                return valuer;
+                return com.AS_DataRequest(ProviderName, datas);
             }
             catch (TimeoutException tException)
             {
@@ -285,12 +281,9 @@ namespace Gateway
 
         public object AS_GetParams(string ProviderName, ref object OwnerData)
         {
-            object returnVal;
             try
             {
-                returnVal = com.AS_GetParams(ProviderName, ref OwnerData);
-
-                return returnVal;
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (FaultException faultEx)
             {
@@ -299,8 +292,7 @@ namespace Gateway
             catch (CommunicationException)
             {
                 InicializaServer();
-                returnVal = com.AS_GetParams(ProviderName, ref OwnerData);
-                return returnVal;
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (TimeoutException tException)
             {
@@ -314,12 +306,9 @@ namespace Gateway
 
         public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData)
         {
-            object returnVal;
             try
             {
-                returnVal = com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
-
-                return returnVal;
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (FaultException faultEx)
             {
@@ -328,8 +317,7 @@ namespace Gateway
             catch (CommunicationException)
             {
                 InicializaServer();
-                returnVal = com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
-                return returnVal;
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (TimeoutException tException)
             {
@@ -542,13 +530,10 @@ namespace Gateway
 
         public int GenerarRMT(object pDataIN)
         {
-            Int32 returnVal;
             try
             {
                 object[] dataIn = (object[])pDataIN;
-                returnVal = com.GenerarRMT(dataIn);
-
-                return returnVal;
+                return com.GenerarRMT(dataIn);
             }
             catch (FaultException faultEx)
             {
