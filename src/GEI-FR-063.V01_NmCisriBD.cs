@@ -12,7 +12,7 @@ namespace Gateway
     [Guid("037FB1A7-CCD1-45CF-A9F5-19EDDA809FF7") ]
     public interface IServiceGateway
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         Int32 ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         Int32 Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -60,8 +60,8 @@ namespace Gateway
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
         #endregion
 
         #region Metodos Privados
@@ -72,7 +72,7 @@ namespace Gateway
         {
             // The channel has to be rebuilt first, because a channel that has faulted cannot carry
             // the login that follows.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
 
             // The service result is compared with 1 as the failure code. When ProgramLogin itself
             // catches a communication or timeout error it returns 0, which does not throw here,
@@ -90,15 +90,15 @@ namespace Gateway
         /// The two values are stored so a reconnect can rebuild the channel without the client
         /// calling this again. Each call aborts the channel before it and replaces it.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             if (com != null)
             {
                 ((IClientChannel)com).Abort();
             }
-            com = new ValreviaDiscovery.ServiceWrapper<Gateway.ServiceReference.IGatewayService>(valueA, valueB).Channel;
+            com = new ValreviaDiscovery.ServiceWrapper<Gateway.ServiceReference.IGatewayService>(host, port).Channel;
         }
 
         #region Bridge SOAP Midas.AppServer
